@@ -75,7 +75,7 @@ namespace TellaNix
                 // set by the designer code.
                 if (!string.IsNullOrEmpty(monitorFolder))
                 {
-                    monitorFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + monitorFolder;
+                    monitorFolder = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), monitorFolder);
                     //Create target folder if not exists
                     if (!Directory.Exists(monitorFolder))
                     {

@@ -52,6 +52,26 @@ namespace TellaNix.Tests
             Assert.Contains("Service stoped", log);
         }
 
+        [Fact]
+        public void BatchFileDroppedWhileRunningIsSplitWithoutOverwriting()
+        {
+            string dir = CopyProgram();
+            string watch = Path.Combine(dir, "Watch");
+            Directory.CreateDirectory(watch);
+            // A batch without entries is deleted by the scan at start: once it is gone, the scan is over.
+            File.WriteAllText(Path.Combine(watch, "empty.xml"), "<BRASATRO/>");
+            Run(dir, () =>
+            {
+                WaitUntil(() => !File.Exists(Path.Combine(watch, "empty.xml")));
+                Drop(dir, "in1.xml", Batch);
+                WaitUntil(() => File.Exists(Path.Combine(watch, "BRASATRO_Batch.eml")) && !File.Exists(Path.Combine(watch, "in1.xml")));
+                Drop(dir, "in2.xml", "<BRASATRO><CaseFiles><File_Details FileName=\"c.pst\" ReaderName=\"PST\"/></CaseFiles></BRASATRO>");
+                WaitUntil(() => File.Exists(Path.Combine(watch, "BRASATRO_Batch_1xml.PST")) && !File.Exists(Path.Combine(watch, "in2.xml")));
+                Assert.Equal("a.pst", Entries(Path.Combine(watch, "BRASATRO_Batch.PST")).Single().GetAttribute("FileName"));
+                Assert.Equal("c.pst", Entries(Path.Combine(watch, "BRASATRO_Batch_1xml.PST")).Single().GetAttribute("FileName"));
+            });
+        }
+
         private static string CopyProgram()
         {
             string from = Path.GetDirectoryName(typeof(BusinessLogic).Assembly.Location);
@@ -88,6 +108,15 @@ namespace TellaNix.Tests
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Writes the batch beside the folder and moves it in whole, so the service never reads half a file.
+        /// </summary>
+        private static void Drop(string dir, string name, string xml)
+        {
+            File.WriteAllText(Path.Combine(dir, name), xml);
+            File.Move(Path.Combine(dir, name), Path.Combine(dir, "Watch", name));
         }
 
         private static void WaitUntil(Func<bool> done)
