@@ -82,7 +82,7 @@ namespace TellaNix.Tests
         public void ReaderListIsEmptyWithoutACategoryNameAndStopsAtARepeatedReader()
         {
             // The reader list is read from its fixed place next to the program; the tests run one at a time.
-            string path = Path.Combine(Path.GetDirectoryName(typeof(BusinessLogic).Assembly.Location), "XML", "Reader.xml");
+            string path = MessageClass.Reader.XML_File_PATH;
             string shipped = File.ReadAllText(path);
             try
             {
