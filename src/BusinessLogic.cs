@@ -104,10 +104,10 @@ namespace TellaNix
                     rootNode = xmlDocument.AppendChild(rootElement);
                     rootElement = xmlDocument.CreateElement(MessageClass.XMLElementNames.RoolNode2);
                     node2 = rootNode.AppendChild(rootElement);
-                    // The suffix counter restarts for each reader. strExt is not reset between
-                    // readers, so a reader missing from the map keeps the previous reader's
-                    // extension.
+                    // The suffix counter and the extension restart for each reader, so a reader
+                    // missing from the map gets no extension.
                     iCount = 0;
+                    strExt = string.Empty;
                     foreach (CaseDetails objCaseDetails in p_inputFiles[sKey])
                     {
                         if (!objCaseDetails.IsCloudReader)

@@ -19,6 +19,7 @@ namespace TellaNix.Tests
                 entries[reader] = new ArrayList { new CaseDetails { FileName = "f", ReaderName = reader } };
             }
             entries["IMAP"] = new ArrayList { new CaseDetails { IsCloudReader = true, UserName = "u", ReaderName = "IMAP", PortNumber = 993 } };
+            entries["Lotus"] = new ArrayList { new CaseDetails { FileName = "f", ReaderName = "Lotus" } };
             var logic = new BusinessLogic();
             var pst = new Dictionary<string, ArrayList> { ["PST"] = entries["PST"] };
 
@@ -26,7 +27,7 @@ namespace TellaNix.Tests
             Assert.True(logic.CreateXML(dir, pst));
             Assert.True(logic.CreateXML(dir, pst));
 
-            Assert.Equal(new[] { "BRASATRO_Batch.PST", "BRASATRO_Batch.cloud", "BRASATRO_Batch.cmonkey", "BRASATRO_Batch.eml", "BRASATRO_Batch.mbox",
+            Assert.Equal(new[] { "BRASATRO_Batch", "BRASATRO_Batch.PST", "BRASATRO_Batch.cloud", "BRASATRO_Batch.cmonkey", "BRASATRO_Batch.eml", "BRASATRO_Batch.mbox",
                 "BRASATRO_Batch.thunderbird", "BRASATRO_Batch_1xml.PST", "BRASATRO_Batch_2xml.PST" },
                 Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
             var cloud = ServiceTests.Entries(Path.Combine(dir, "BRASATRO_Batch.cloud")).Single();
