@@ -151,29 +151,31 @@ namespace TellaNix
 
         /// <summary>
         /// Returns true once the file can be opened for reading, and false if it is gone. While the
-        /// file stays locked, this retries every 500 ms by calling itself, with no limit on the
-        /// number of tries.
+        /// file stays locked, this retries every 500 ms in a loop, with no limit on the number
+        /// of tries.
         /// </summary>
         internal bool CheckFileHasCopied(string FilePath)
         {
-            try
+            while (true)
             {
-                if (!string.IsNullOrEmpty(FilePath))
+                try
                 {
-                    if (File.Exists(FilePath))
+                    if (!string.IsNullOrEmpty(FilePath))
                     {
-                        using (File.OpenRead(FilePath))
+                        if (File.Exists(FilePath))
                         {
-                            return true;
+                            using (File.OpenRead(FilePath))
+                            {
+                                return true;
+                            }
                         }
                     }
+                    return false;
                 }
-                return false;
-            }
-            catch (Exception)
-            {
-                Thread.Sleep(500);
-                return CheckFileHasCopied(FilePath);
+                catch (Exception)
+                {
+                    Thread.Sleep(500);
+                }
             }
         }
     }
