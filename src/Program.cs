@@ -44,9 +44,9 @@ namespace TellaNix
                 }
 
             }
-            catch (Exception)
+            catch (Exception exp)
             {
-
+                new Logger.ExceptionLogger("").LogError(nameof(Program), "Main", exp);
             }
 
         }
