@@ -227,17 +227,17 @@ namespace TellaNix
             {
                 _objreaderDic = new Dictionary<string, string>();
                 FileProtection objFileProtection = new FileProtection();
-                string strReaderXmlPath = objFileProtection.DecryptXMLFile(MessageClass.Reader.XML_File_PATH);
+                string strReaderXml = objFileProtection.DecryptXMLFile(MessageClass.Reader.XML_File_PATH);
 
-                // The decrypt call returns the XML text itself, not a path. An empty result leaves
+                // The decrypt call returns the XML text itself. An empty result leaves
                 // the map empty.
-                if (!string.IsNullOrEmpty(strReaderXmlPath))
+                if (!string.IsNullOrEmpty(strReaderXml))
                 {
                     XmlDocument objReaderXmlDocument = new XmlDocument();
                     // With the resolver set to null, external entities and DTDs are not fetched
                     // while parsing.
                     objReaderXmlDocument.XmlResolver = null;
-                    objReaderXmlDocument.LoadXml(strReaderXmlPath);
+                    objReaderXmlDocument.LoadXml(strReaderXml);
 
                     //Get all Category Nodes from xml file
                     XmlNodeList colCategories = objReaderXmlDocument.GetElementsByTagName(MessageClass.Reader.CATEGORY_TAG_NAME);

@@ -71,7 +71,7 @@ namespace TellaNix
             XmlDocument xmlDoc = null;
             XmlNodeList colNodeList = null;
             Dictionary<string, ArrayList> _objReaderWiseList = null;
-            CaseDetails objCaseList = null;
+            CaseDetails objCaseDetails = null;
             FileInfo _objFileInfo = null;
             string _strXmlFile = null;
             try
@@ -97,87 +97,87 @@ namespace TellaNix
                         {
                             try
                             {
-                                objCaseList = new CaseDetails();
+                                objCaseDetails = new CaseDetails();
                                 if (node.Attributes[MessageClass.XMLElementNames.FileName] != null)
                                 {
-                                    objCaseList.FileName = node.Attributes[MessageClass.XMLElementNames.FileName].Value;
-                                    objCaseList.IsCloudReader = false;
+                                    objCaseDetails.FileName = node.Attributes[MessageClass.XMLElementNames.FileName].Value;
+                                    objCaseDetails.IsCloudReader = false;
                                 }
                                 else if (node.Attributes[MessageClass.XMLElementNames.UserName] != null)
                                 {
-                                    objCaseList.UserName = node.Attributes[MessageClass.XMLElementNames.UserName].Value;
+                                    objCaseDetails.UserName = node.Attributes[MessageClass.XMLElementNames.UserName].Value;
                                     if (node.Attributes[MessageClass.XMLElementNames.Password] != null)
                                     {
-                                        objCaseList.Password = node.Attributes[MessageClass.XMLElementNames.Password].Value;
+                                        objCaseDetails.Password = node.Attributes[MessageClass.XMLElementNames.Password].Value;
                                     }
                                     if (node.Attributes[MessageClass.XMLElementNames.Date_To] != null)
                                     {
-                                        objCaseList.ToFilterDate = node.Attributes[MessageClass.XMLElementNames.Date_To].Value;
+                                        objCaseDetails.ToFilterDate = node.Attributes[MessageClass.XMLElementNames.Date_To].Value;
                                     }
                                     if (node.Attributes[MessageClass.XMLElementNames.Date_From] != null)
                                     {
-                                        objCaseList.FromFilterDate = node.Attributes[MessageClass.XMLElementNames.Date_From].Value;
+                                        objCaseDetails.FromFilterDate = node.Attributes[MessageClass.XMLElementNames.Date_From].Value;
                                     }
                                     if (node.Attributes[MessageClass.XMLElementNames.DeserializePath] != null)
                                     {
-                                        objCaseList.DeserializePath = node.Attributes[MessageClass.XMLElementNames.DeserializePath].Value;
+                                        objCaseDetails.DeserializePath = node.Attributes[MessageClass.XMLElementNames.DeserializePath].Value;
                                     }
                                     if (node.Attributes[MessageClass.XMLElementNames.HostName] != null)
                                     {
-                                        objCaseList.HostName = node.Attributes[MessageClass.XMLElementNames.HostName].Value;
+                                        objCaseDetails.HostName = node.Attributes[MessageClass.XMLElementNames.HostName].Value;
                                     }
                                     if (node.Attributes[MessageClass.XMLElementNames.ThrottlongBPS] != null)
                                     {
                                         // A value that fails to parse is stored as 0 instead of
                                         // throwing.
-                                        objCaseList.ThrottlingBPS = long.TryParse(node.Attributes[MessageClass.XMLElementNames.ThrottlongBPS].Value, out objCaseList.ThrottlingBPS) == true ? objCaseList.ThrottlingBPS : 0;
+                                        objCaseDetails.ThrottlingBPS = long.TryParse(node.Attributes[MessageClass.XMLElementNames.ThrottlongBPS].Value, out objCaseDetails.ThrottlingBPS) == true ? objCaseDetails.ThrottlingBPS : 0;
                                     }
                                     if (node.Attributes[MessageClass.XMLElementNames.ThrottlongPercent] != null)
                                     {
-                                        objCaseList.ThrottlingPercent = float.TryParse(node.Attributes[MessageClass.XMLElementNames.ThrottlongPercent].Value, out objCaseList.ThrottlingPercent) == true ? objCaseList.ThrottlingPercent : 0;
+                                        objCaseDetails.ThrottlingPercent = float.TryParse(node.Attributes[MessageClass.XMLElementNames.ThrottlongPercent].Value, out objCaseDetails.ThrottlingPercent) == true ? objCaseDetails.ThrottlingPercent : 0;
                                     }
                                     if (node.Attributes[MessageClass.XMLElementNames.PortNumber] != null)
                                     {
-                                        objCaseList.PortNumber = int.TryParse(node.Attributes[MessageClass.XMLElementNames.PortNumber].Value, out objCaseList.PortNumber) == true ? objCaseList.PortNumber : 0;
+                                        objCaseDetails.PortNumber = int.TryParse(node.Attributes[MessageClass.XMLElementNames.PortNumber].Value, out objCaseDetails.PortNumber) == true ? objCaseDetails.PortNumber : 0;
                                     }
-                                    objCaseList.IsCloudReader = true;
+                                    objCaseDetails.IsCloudReader = true;
                                 }
                                 if (node.Attributes[MessageClass.XMLElementNames.ReaderName] != null)
                                 {
-                                    objCaseList.ReaderName = node.Attributes[MessageClass.XMLElementNames.ReaderName].Value;
+                                    objCaseDetails.ReaderName = node.Attributes[MessageClass.XMLElementNames.ReaderName].Value;
                                 }
                                 if (node.Attributes[MessageClass.XMLElementNames.CaseId] != null)
                                 {
-                                    objCaseList.CaseID = int.TryParse(node.Attributes[MessageClass.XMLElementNames.CaseId].Value, out objCaseList.CaseID) == true ? objCaseList.CaseID : 0;
+                                    objCaseDetails.CaseID = int.TryParse(node.Attributes[MessageClass.XMLElementNames.CaseId].Value, out objCaseDetails.CaseID) == true ? objCaseDetails.CaseID : 0;
                                 }
                                 if (node.Attributes[MessageClass.XMLElementNames.CaseName] != null)
                                 {
-                                    objCaseList.CaseName = node.Attributes[MessageClass.XMLElementNames.CaseName].Value;
+                                    objCaseDetails.CaseName = node.Attributes[MessageClass.XMLElementNames.CaseName].Value;
                                 }
                                 if (node.Attributes[MessageClass.XMLElementNames.FileCount] != null)
                                 {
-                                    objCaseList.CurrFileCount = node.Attributes[MessageClass.XMLElementNames.FileCount].Value;
+                                    objCaseDetails.CurrFileCount = node.Attributes[MessageClass.XMLElementNames.FileCount].Value;
                                 }
                                 if (node.Attributes[MessageClass.XMLElementNames.Scan_Type] != null)
                                 {
-                                    objCaseList.ScanType = node.Attributes[MessageClass.XMLElementNames.Scan_Type].Value;
+                                    objCaseDetails.ScanType = node.Attributes[MessageClass.XMLElementNames.Scan_Type].Value;
                                 }
                                 if (node.Attributes[MessageClass.XMLElementNames.Status] != null)
                                 {
-                                    objCaseList.Status = node.Attributes[MessageClass.XMLElementNames.Status].Value;
+                                    objCaseDetails.Status = node.Attributes[MessageClass.XMLElementNames.Status].Value;
                                 }
-                                objCaseList.XmlFilePath = p_XmlFilePath;
+                                objCaseDetails.XmlFilePath = p_XmlFilePath;
                                 // An entry without a ReaderName has a null key, which throws here.
                                 // That entry is logged and skipped, and the rest are still
                                 // grouped.
-                                if (_objReaderWiseList.ContainsKey(objCaseList.ReaderName))
+                                if (_objReaderWiseList.ContainsKey(objCaseDetails.ReaderName))
                                 {
-                                    _objReaderWiseList[objCaseList.ReaderName].Add(objCaseList);
+                                    _objReaderWiseList[objCaseDetails.ReaderName].Add(objCaseDetails);
                                 }
                                 else
                                 {
-                                    _objReaderWiseList.Add(objCaseList.ReaderName, new ArrayList());
-                                    _objReaderWiseList[objCaseList.ReaderName].Add(objCaseList);
+                                    _objReaderWiseList.Add(objCaseDetails.ReaderName, new ArrayList());
+                                    _objReaderWiseList[objCaseDetails.ReaderName].Add(objCaseDetails);
                                 }
                             }
                             catch (Exception exp)
@@ -202,7 +202,7 @@ namespace TellaNix
             {
                 xmlDoc = null;
                 colNodeList = null;
-                objCaseList = null;
+                objCaseDetails = null;
             }
         }
     }
