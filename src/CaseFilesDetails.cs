@@ -41,8 +41,7 @@ namespace TellaNix
                     {
                         try
                         {
-                            string strfileEntriesPath = fileEntries[i];
-                            ReadXML(strfileEntriesPath);
+                            ReadXML(fileEntries[i]);
                         }
                         catch (Exception exp)
                         {

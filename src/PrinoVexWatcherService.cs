@@ -61,14 +61,14 @@ namespace TellaNix
                 {
                     // The folder setting is treated as relative. It is joined onto the directory
                     // of the executable further down.
-                    monitorFolder = ConfigurationManager.AppSettings["MonitorFolder"].ToString();
+                    monitorFolder = ConfigurationManager.AppSettings["MonitorFolder"];
                 }
                 if (ConfigurationManager.AppSettings["FileType"] != null)
                 {
                     // This value is used both as the watcher's Filter and as the
                     // Directory.GetFiles search pattern, so it must be a wildcard pattern such as
                     // "*.xml".
-                    MessageClass.INPUT_FILE_EXTENSION = ConfigurationManager.AppSettings["FileType"].ToString();
+                    MessageClass.INPUT_FILE_EXTENSION = ConfigurationManager.AppSettings["FileType"];
                 }
 
                 // If no folder is configured, nothing runs. The watcher keeps the path and filter
@@ -89,7 +89,7 @@ namespace TellaNix
                     //Cloud Reader Xml
                     if (ConfigurationManager.AppSettings["CloudReaderXmlFile"]!=null)
                     {
-                        objCaseFileDetails.XmlFileName = ConfigurationManager.AppSettings["CloudReaderXmlFile"].ToString();
+                        objCaseFileDetails.XmlFileName = ConfigurationManager.AppSettings["CloudReaderXmlFile"];
                     }
 
                     //Start checking files in monitor folder
